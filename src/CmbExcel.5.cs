@@ -11,7 +11,7 @@ namespace CmbConfigurationTool
     /// Holds the Excel COM objects for one session; the sheet fields are reassigned as the methods
     /// move between the "CMB_Config" and "SU_Mappings" sheets.
     /// </summary>
-    class CmbExcel
+    partial class CmbExcel
     {
         public Excel._Application ExcelApp;
         public Excel.Workbook Workbook;
@@ -29,6 +29,27 @@ namespace CmbConfigurationTool
 
 
         public int LOG_DELAY = 1000;
+
+        public const string XL_ENABLED = "Enabled";
+        /// <summary>
+        /// The map workbooks, at the paths CmbXml exports the subscriber and group maps to.
+        /// </summary>
+        public const string SU_MAP_XL = @"C:\ProgramData\CMB\Config\SU_Mapping.xlsx";
+        public const string TG_MAP_XL = @"C:\ProgramData\CMB\Config\TG_Mapping.xlsx";
+
+        /// <summary>
+        /// The workbook that the map and configuration methods read and write.
+        /// </summary>
+        private string xlFile;
+
+        public CmbExcel()
+        {
+        }
+
+        public CmbExcel(string XlFile)
+        {
+            xlFile = XlFile;
+        }
 
         /// <summary>
         /// Creates and opens an excel Object with 2 worksheets and formats the worksheets to match the CMB Configruation tool

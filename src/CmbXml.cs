@@ -557,7 +557,7 @@ namespace CmbConfigurationTool
             }
             catch (Exception)
             {
-                MessageBox.Show("File Error", "This file failed to be saved", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("This file failed to be saved", "File Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -1389,16 +1389,16 @@ namespace CmbConfigurationTool
                 }
             }
 
-            nodeRef = sysCon.SelectSingleNode("/cmb_system_set_config/general_params/backup_trunking_controllers");
+            nodeRef = sysCon.SelectSingleNode("/cmb_system_set_config/general_params/backup_trunking_controllers/trunking_controller_ip_port_cfg");
             if (nodeRef != null && nodeRef.Attributes != null)
             {
                 if (nodeRef.Attributes["ip"] != null)
                 {
-                    tcIp = nodeRef.Attributes["ip"].Value.ToString();
+                    backupIp = nodeRef.Attributes["ip"].Value.ToString();
                 }
                 if (nodeRef.Attributes["port"] != null)
                 {
-                    tcPort = nodeRef.Attributes["port"].Value.ToString();
+                    backupPort = nodeRef.Attributes["port"].Value.ToString();
                 }
             }
 

@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using Xunit;
+
+// The tool writes to fixed paths, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace CmbConfigurationTool.Tests
+{
+    /// <summary>
+    /// Runs each test in a fresh temporary working directory, where the tool's fixed
+    /// C:\ProgramData paths are plain file names under Mono.
+    /// </summary>
+    public abstract class WorkingDirectory : IDisposable
+    {
+        internal const string ConfigXml = @"C:\ProgramData\CMB\Config\cmbconfig.xml";
+        internal const string SystemSetXml = @"C:\ProgramData\CMB\Config\CmbSystemSetConfig_1.xml";
+        internal const string SuMapXml = @"C:\ProgramData\CMB\Config\subscriber_mapping_config.xml";
+        internal const string GroupMapXml = @"C:\ProgramData\CMB\Config\group_mapping_config.xml";
+        internal const string WirelineXml = @"C:\ProgramData\Pritatro\Wireline Gateway\default.gwcfgx";
+
+        private readonly string previous = Environment.CurrentDirectory;
+        private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+        protected WorkingDirectory()
+        {
+            Directory.CreateDirectory(folder);
+            Environment.CurrentDirectory = folder;
+            CMB_Config.masterConfigs = new MasterConfigs();
+        }
+
+        public void Dispose()
+        {
+            Environment.CurrentDirectory = previous;
+            Directory.Delete(folder, true);
+        }
+    }
+}
