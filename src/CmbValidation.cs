@@ -218,7 +218,7 @@ namespace CmbConfigurationTool
                 {
                     return true;
                 }
-                else if(Uri.TryCreate(tagValue,UriKind.RelativeOrAbsolute, out Uri uriResult)&&(uriResult.Scheme == Uri.UriSchemeHttp || uriResult.Scheme == Uri.UriSchemeHttps))
+                else if(Uri.TryCreate(tagValue,UriKind.Absolute, out Uri uriResult)&&(uriResult.Scheme == Uri.UriSchemeHttp || uriResult.Scheme == Uri.UriSchemeHttps))
                 {
                     return true;
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Xml;
 using Xunit;
 
 // The tool writes to fixed paths, so the tests run one at a time.
@@ -33,6 +34,40 @@ namespace CmbConfigurationTool.Tests
         {
             Environment.CurrentDirectory = previous;
             Directory.Delete(folder, true);
+        }
+
+        internal static XmlDocument Load(string file)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(file);
+            return doc;
+        }
+
+        /// <summary>
+        /// Makes a configuration workbook for the link mode as New Config Workbook does, lets the
+        /// test fill it in, and saves it under a new name, which it returns.
+        /// </summary>
+        internal static string SaveConfigWorkbook(string linkMode, Action<CmbExcel> fill)
+        {
+            CMB_Config.masterConfigs.LinkMode = linkMode;
+            CmbExcel excel = new CmbExcel();
+            excel.CreateAndOpenBlankWorkSheet();
+            fill(excel);
+            string file = Path.GetFullPath(Path.GetRandomFileName() + ".xlsx");
+            excel.ExcelApp.ActiveWorkbook.SaveAs(file);
+            return file;
+        }
+
+        /// <summary>
+        /// Fills a row of the SU_Mappings sheet: enabled, CP-ID, CP-alias, direction, CM-ID,
+        /// CM-alias, comments.
+        /// </summary>
+        internal static void SuRow(CmbExcel excel, int row, params string[] cells)
+        {
+            for (int column = 1; column <= cells.Length; column++)
+            {
+                excel.worksheet2.Cells[row, column] = cells[column - 1];
+            }
         }
     }
 }
