@@ -202,7 +202,6 @@ namespace CmbConfigurationTool
                     File.Delete(xlFile);
                 }
                 xlWorkbook.SaveAs(xlFile, Excel.XlFileFormat.xlOpenXMLWorkbook);
-                xlWorkbook.Close(true);
                 saved = true;
             }
             catch (Exception)
@@ -210,7 +209,8 @@ namespace CmbConfigurationTool
                 saved = false;
             }
 
-            ReleaseExcel(excel, xlWorkbook, xlWorksheet, null, saved);
+            // SaveAs has written the file, so the workbook is closed without saving it again.
+            ReleaseExcel(excel, xlWorkbook, xlWorksheet, null, false);
             return saved;
         }
 
