@@ -22,7 +22,18 @@ namespace CmbConfigurationTool
             if (File.Exists(xlFile))
             {
                 Microsoft.Office.Interop.Excel.Application excel = new Microsoft.Office.Interop.Excel.Application();
-                Workbook xlWorkbook = excel.Workbooks.Open(xlFile, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                Workbook xlWorkbook;
+                try
+                {
+                    xlWorkbook = excel.Workbooks.Open(xlFile, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                }
+                catch (Exception)
+                {
+                    // A workbook that can't be opened counts as a failure, once Excel is quit and
+                    // released so that no hidden Excel process is left running.
+                    ReleaseExcel(excel, null, null, null, false);
+                    return false;
+                }
 
                 _Worksheet xlWorksheet = xlWorkbook.Sheets[1];
                 Excel.Range xlRange = xlWorksheet.UsedRange;

@@ -12,10 +12,19 @@ namespace CmbConfigurationTool
             // A missing file returns false without starting Excel.
             if (System.IO.File.Exists(xlFile))
             {
-                // Excel is started and the workbook opened outside the try, so a failure here
-                // reaches the caller instead of returning false.
                 Microsoft.Office.Interop.Excel.Application xlOut = new Microsoft.Office.Interop.Excel.Application();
-                Workbook xlWorkBook = xlOut.Workbooks.Open(xlFile);
+                Workbook xlWorkBook;
+                try
+                {
+                    xlWorkBook = xlOut.Workbooks.Open(xlFile);
+                }
+                catch (Exception)
+                {
+                    // A workbook that can't be opened counts as a failure, once Excel is quit and
+                    // released so that no hidden Excel process is left running.
+                    ReleaseExcel(xlOut, null, null, null, false);
+                    return false;
+                }
                 // Sheets is 1-based, so this is the first sheet.
                 _Worksheet xlWorkSheet = xlWorkBook.Sheets[1];
                 Range chartRange = xlWorkSheet.UsedRange;

@@ -79,8 +79,8 @@ namespace CmbConfigurationTool
 
 
             // This local hides the TagRange1 field, which this method leaves unset. The merge
-            // below spans rows 1 to 41 of column A.
-            Excel.Range TagRange1 = Worksheet.Range["A1", "A41"];///// generates header table for values
+            // below spans the title row over the Tag and Value columns.
+            Excel.Range TagRange1 = Worksheet.Range["A1", "B1"];///// generates header table for values
             XLRowRange = Worksheet.Range["A1", "A41"];
             XLRowRange.EntireRow.RowHeight = 15;
             XLRowRange.EntireRow.Font.Size = 9;
@@ -167,7 +167,10 @@ namespace CmbConfigurationTool
             çworksheet = ExcelApp.ActiveSheet; /// worksheet that contains the header and table with header values AKA CMB Confguration table
             worksheet1 = çworksheet;
 
-            ExcelApp.Worksheets.Add();
+            // Excel adds a sheet before the active one unless told where, so each sheet goes after
+            // the one added before it, keeping "CMB_Config" and "SU_Mappings" at the positions
+            // GetWorkBookData reads.
+            ExcelApp.Worksheets.Add(After: çworksheet);
             // Worksheets.Add has just made the new sheet active, so reading ActiveSheet
             // immediately picks up the sheet to name "SU_Mappings".
             worksheet2 = ExcelApp.ActiveSheet;
@@ -246,8 +249,8 @@ namespace CmbConfigurationTool
             XLRowRange = worksheet2.Range["A1", "G1"];
             XLRowRange.EntireRow.RowHeight = 15;
             XLRowRange.EntireRow.Font.Size = 9;
-            ExcelApp.Worksheets.Add();
-            ExcelApp.Worksheets.Add();
+            ExcelApp.Worksheets.Add(After: ExcelApp.ActiveSheet);
+            ExcelApp.Worksheets.Add(After: ExcelApp.ActiveSheet);
             // Re-activates the configuration sheet so it is the one shown when Excel becomes
             // visible, after the extra sheets were added.
             çworksheet.Activate();

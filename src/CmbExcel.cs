@@ -19,7 +19,18 @@ namespace CmbConfigurationTool
             {
                 Excel.Application excelFileNew = new Excel.Application();
 
-                Excel.Workbook wb = excelFileNew.Workbooks.Open(xlFile);
+                Excel.Workbook wb;
+                try
+                {
+                    wb = excelFileNew.Workbooks.Open(xlFile);
+                }
+                catch (Exception)
+                {
+                    // A workbook that can't be opened counts as a failure, once Excel is quit and
+                    // released so that no hidden Excel process is left running.
+                    ReleaseExcel(excelFileNew, null, null, null, false);
+                    return false;
+                }
 
                 Excel._Worksheet Worksheet = wb.Sheets[1];
 

@@ -75,7 +75,7 @@ namespace CmbConfigurationTool
             {
                 if (int.TryParse(tagValue, out outResult))
                 {
-                    if ((outResult >= 4000) && (outResult <= 65335))
+                    if ((outResult >= 4000) && (outResult <= 65535))
                     {
                       return true;
                     }
@@ -204,10 +204,9 @@ namespace CmbConfigurationTool
             {
                 if ((tagValue.Equals("None", StringComparison.OrdinalIgnoreCase)) || (tagValue.Equals("Basic", StringComparison.OrdinalIgnoreCase)) || (tagValue.Equals("Digest", StringComparison.OrdinalIgnoreCase)))
                 {
-                    // The value is stored as typed. Later checks compare it to "None"
-                    // case-sensitively, so "none" passes here but still causes the username, URL
-                    // and port to be checked.
-                    licensingProxyAuthorizationType = tagValue;/// Making sure the import of data works
+                    // "None" in any letter case is stored as "None", which the later checks compare
+                    // it to, so that "none" does not cause the username, URL and port to be checked.
+                    licensingProxyAuthorizationType = tagValue.Equals("None", StringComparison.OrdinalIgnoreCase) ? "None" : tagValue;/// Making sure the import of data works
                     return true;
                 }
                 return false;
@@ -232,7 +231,7 @@ namespace CmbConfigurationTool
                 }
                 if (int.TryParse(tagValue, out outResult))
                 {
-                    if ((outResult > 0) && (outResult <= 65335))
+                    if ((outResult > 0) && (outResult <= 65535))
                     {
                         return true;
                     }

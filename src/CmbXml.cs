@@ -1467,19 +1467,19 @@ namespace CmbConfigurationTool
                 XmlAttribute netA = sysDoc.CreateAttribute("value");
                 netA.Value = "1";
                 net.Attributes.Append(netA);
-                gp.InsertAfter(net, root.LastChild);
+                gp.InsertAfter(net, gp.LastChild);
 
                 XmlNode call = sysDoc.CreateElement(XML_VOICE_CALL_TYPE);
                 XmlAttribute callA = sysDoc.CreateAttribute("value");
                 callA.Value = "OACSU";
                 call.Attributes.Append(callA);
-                gp.InsertAfter(call, root.LastChild);
+                gp.InsertAfter(call, gp.LastChild);
 
                 XmlNode queue = sysDoc.CreateElement(XML_QUEUE_CALL);
                 XmlAttribute queueA = sysDoc.CreateAttribute("value");
                 queueA.Value = "FALSE";
                 queue.Attributes.Append(queueA);
-                gp.InsertAfter(queue, root.LastChild);
+                gp.InsertAfter(queue, gp.LastChild);
 
                 // The primary trunking controller keeps its IP and port as two attributes on one
                 // element. UpdateSystemSetConfig edits each attribute separately.
@@ -1490,12 +1490,12 @@ namespace CmbConfigurationTool
                 XmlAttribute tcP = sysDoc.CreateAttribute("port");
                 tcP.Value = "50000";
                 tc.Attributes.Append(tcP);
-                gp.InsertAfter(tc, root.LastChild);
+                gp.InsertAfter(tc, gp.LastChild);
 
                 // The backups container starts empty. Backup port updates report false until a
                 // backup IP entry has been appended.
                 XmlNode tc2 = sysDoc.CreateElement(XML_TC_BACKUPS);
-                gp.InsertAfter(tc2, root.LastChild);
+                gp.InsertAfter(tc2, gp.LastChild);
 
                 root.AppendChild(gp);
 

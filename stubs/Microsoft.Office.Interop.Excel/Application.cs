@@ -131,11 +131,14 @@ namespace Microsoft.Office.Interop.Excel
             return items[Index - 1];
         }
 
-        // Appends a sheet named SheetN and makes it the active one.
-        public Worksheet Add()
+        // Adds a sheet named SheetN and makes it the active one. As in Excel, it goes before the
+        // sheet Before or after the sheet After, and else before the active sheet.
+        public Worksheet Add(object Before = null, object After = null)
         {
-            items.Add(new Worksheet(book.AddWorksheet("Sheet" + (items.Count + 1)), this));
-            active = items.Count - 1;
+            int index = After != null ? items.FindIndex(sheet => ReferenceEquals(sheet, After)) + 1
+                : Before != null ? items.FindIndex(sheet => ReferenceEquals(sheet, Before)) : active;
+            items.Insert(index, new Worksheet(book.AddWorksheet("Sheet" + (items.Count + 1), index + 1), this));
+            active = index;
             return items[active];
         }
 

@@ -1,6 +1,6 @@
 // A stand-in for Excel's COM automation, which can't run here: worksheets and their ranges of
-// cells, kept by ClosedXML. Cell values are as Excel gives them; formatting (fonts, widths,
-// heights, merge, indent, alignment) is accepted and has no effect.
+// cells, kept by ClosedXML. Cell values are as Excel gives them, and merged cells are merged;
+// other formatting (fonts, widths, heights, indent, alignment) is accepted and has no effect.
 using System.Runtime.InteropServices;
 using ClosedXML.Excel;
 
@@ -159,6 +159,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public void Merge(object Across = null)
         {
+            range.Merge();
         }
     }
 

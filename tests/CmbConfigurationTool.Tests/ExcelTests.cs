@@ -65,6 +65,8 @@ namespace CmbConfigurationTool.Tests
             }
             Assert.False(excel.ConfirmTgMappingConfig());
             Assert.False(new CmbExcel("missing.xlsx").ConfirmTgMappingConfig());
+            File.WriteAllText(CmbExcel.TG_MAP_XL, "not a workbook");
+            Assert.False(excel.ConfirmTgMappingConfig());
         }
 
         [Fact]
@@ -131,6 +133,11 @@ namespace CmbConfigurationTool.Tests
                 SuRow(excel, 3, "FALSE", "101", "", "Remote to CapMax", "201", "Unit 201", "spare");
             });
             CMB_Config.masterConfigs = new MasterConfigs { LinkMode = "Mode II" };
+            using (XLWorkbook saved = new XLWorkbook(file))
+            {
+                // The title is merged across row 1 alone, so the tag labels keep their own cells.
+                Assert.False(saved.Worksheet("CMB_Config").Cell(2, 1).IsMerged());
+            }
 
             CmbExcel opened = new CmbExcel();
             opened.OpenSelectedExcelFile(file);
