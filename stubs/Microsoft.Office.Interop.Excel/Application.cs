@@ -131,12 +131,11 @@ namespace Microsoft.Office.Interop.Excel
             return items[Index - 1];
         }
 
-        // Adds a sheet named SheetN and makes it the active one. As in Excel, it goes before the
-        // sheet Before or after the sheet After, and else before the active sheet.
-        public Worksheet Add(object Before = null, object After = null)
+        // Adds a sheet named SheetN and makes it the active one. As in Excel, it goes after the
+        // sheet After, and else before the active sheet.
+        public Worksheet Add(object After = null)
         {
-            int index = After != null ? items.FindIndex(sheet => ReferenceEquals(sheet, After)) + 1
-                : Before != null ? items.FindIndex(sheet => ReferenceEquals(sheet, Before)) : active;
+            int index = After != null ? items.FindIndex(sheet => ReferenceEquals(sheet, After)) + 1 : active;
             items.Insert(index, new Worksheet(book.AddWorksheet("Sheet" + (items.Count + 1), index + 1), this));
             active = index;
             return items[active];
