@@ -16,7 +16,7 @@ namespace CmbConfigurationTool
         public Excel._Application ExcelApp;
         public Excel.Workbook Workbook;
         public Excel._Worksheet Worksheet;
-        public Excel._Worksheet çworksheet;
+        public Excel._Worksheet configWorksheet;
         public Excel._Worksheet worksheet1;
         public Excel._Worksheet worksheet2;
         public Excel.Range xlRange;
@@ -164,13 +164,13 @@ namespace CmbConfigurationTool
             Worksheet.Cells[16, 2] =  "false";
             // No sheet has been added yet, so the active sheet is still "CMB_Config". It must be
             // captured here, because Worksheets.Add makes each new sheet the active one.
-            çworksheet = ExcelApp.ActiveSheet; /// worksheet that contains the header and table with header values AKA CMB Confguration table
-            worksheet1 = çworksheet;
+            configWorksheet = ExcelApp.ActiveSheet; /// worksheet that contains the header and table with header values AKA CMB Confguration table
+            worksheet1 = configWorksheet;
 
             // Excel adds a sheet before the active one unless told where, so each sheet goes after
             // the one added before it, keeping "CMB_Config" and "SU_Mappings" at the positions
             // GetWorkBookData reads.
-            ExcelApp.Worksheets.Add(After: çworksheet);
+            ExcelApp.Worksheets.Add(After: configWorksheet);
             // Worksheets.Add has just made the new sheet active, so reading ActiveSheet
             // immediately picks up the sheet to name "SU_Mappings".
             worksheet2 = ExcelApp.ActiveSheet;
@@ -253,7 +253,7 @@ namespace CmbConfigurationTool
             ExcelApp.Worksheets.Add(After: ExcelApp.ActiveSheet);
             // Re-activates the configuration sheet so it is the one shown when Excel becomes
             // visible, after the extra sheets were added.
-            çworksheet.Activate();
+            configWorksheet.Activate();
 
             ExcelApp.Visible = true;
             ExcelApp.UserControl = true;
@@ -294,70 +294,70 @@ namespace CmbConfigurationTool
             // opened first through ExcelApp.
             Workbook = ExcelApp.ActiveWorkbook;
 
-            çworksheet = (Excel._Worksheet)Workbook.Worksheets.get_Item(1);/// gets syste markers from "CMB_Config" worksheet
+            configWorksheet = (Excel._Worksheet)Workbook.Worksheets.get_Item(1);/// gets syste markers from "CMB_Config" worksheet
             // Range.Text returns the cell's displayed text, so numbers come back as formatted in
             // the sheet, and a column too narrow for its number can show "####".
-            CMB_Config.masterConfigs.System_Name = çworksheet.Cells[4, 2].Text;
-            CMB_Config.masterConfigs.CapMax_NetworkID = çworksheet.Cells[5, 2].Text;
-            CMB_Config.masterConfigs.CMSS_Server_ID = çworksheet.Cells[6, 2].Text;
-            CMB_Config.masterConfigs.Individual_Voice_Call_Type = çworksheet.Cells[7, 2].Text;
-            CMB_Config.masterConfigs.VRC_Site_ID = çworksheet.Cells[8, 2].Text;
+            CMB_Config.masterConfigs.System_Name = configWorksheet.Cells[4, 2].Text;
+            CMB_Config.masterConfigs.CapMax_NetworkID = configWorksheet.Cells[5, 2].Text;
+            CMB_Config.masterConfigs.CMSS_Server_ID = configWorksheet.Cells[6, 2].Text;
+            CMB_Config.masterConfigs.Individual_Voice_Call_Type = configWorksheet.Cells[7, 2].Text;
+            CMB_Config.masterConfigs.VRC_Site_ID = configWorksheet.Cells[8, 2].Text;
             // A blank cell is also written back into the workbook as 30, so the sheet changes as a
             // side effect of reading.
-            if (string.IsNullOrWhiteSpace(çworksheet.Cells[9, 2].Text))  /// in case the bridge talkpaths is not set to default value of 30 it is set as a blank entry - this fixes this issue
+            if (string.IsNullOrWhiteSpace(configWorksheet.Cells[9, 2].Text))  /// in case the bridge talkpaths is not set to default value of 30 it is set as a blank entry - this fixes this issue
             {
 
-                çworksheet.Cells[9, 2].Value = 30;
-                CMB_Config.masterConfigs.BridgedTalkPaths = çworksheet.Cells[9, 2].Text;
+                configWorksheet.Cells[9, 2].Value = 30;
+                CMB_Config.masterConfigs.BridgedTalkPaths = configWorksheet.Cells[9, 2].Text;
             }
             else
             {
-                CMB_Config.masterConfigs.BridgedTalkPaths = çworksheet.Cells[9, 2].Text;
+                CMB_Config.masterConfigs.BridgedTalkPaths = configWorksheet.Cells[9, 2].Text;
             }
 
             // In any mode other than Mode II or Mode III, rows 10-15 are not read, and the
             // previous values in masterConfigs are kept.
             if (CMB_Config.masterConfigs.LinkMode == "Mode II")   /// setting the variables that will be used for processing the CMB system config and su_mappings
             {
-                CMB_Config.masterConfigs.VRC_IpAddress = çworksheet.Cells[10, 2].Text;
-                CMB_Config.masterConfigs.VRC_TcpPort = çworksheet.Cells[11, 2].Text;
+                CMB_Config.masterConfigs.VRC_IpAddress = configWorksheet.Cells[10, 2].Text;
+                CMB_Config.masterConfigs.VRC_TcpPort = configWorksheet.Cells[11, 2].Text;
             }
             else if (CMB_Config.masterConfigs.LinkMode == "Mode III")
             {
-                CMB_Config.masterConfigs.XRT_IpAddress = çworksheet.Cells[10, 2].Text;
-                CMB_Config.masterConfigs.XRT_TcpPort = çworksheet.Cells[11, 2].Text;
-                CMB_Config.masterConfigs.XRT_Username = çworksheet.Cells[12, 2].Text;
-                CMB_Config.masterConfigs.XRT_Password = çworksheet.Cells[13, 2].Text;
-                CMB_Config.masterConfigs.XRT_AudioSendPort = çworksheet.Cells[14, 2].Text;
-                CMB_Config.masterConfigs.VRC_AudioSendPort = çworksheet.Cells[15, 2].Text;
+                CMB_Config.masterConfigs.XRT_IpAddress = configWorksheet.Cells[10, 2].Text;
+                CMB_Config.masterConfigs.XRT_TcpPort = configWorksheet.Cells[11, 2].Text;
+                CMB_Config.masterConfigs.XRT_Username = configWorksheet.Cells[12, 2].Text;
+                CMB_Config.masterConfigs.XRT_Password = configWorksheet.Cells[13, 2].Text;
+                CMB_Config.masterConfigs.XRT_AudioSendPort = configWorksheet.Cells[14, 2].Text;
+                CMB_Config.masterConfigs.VRC_AudioSendPort = configWorksheet.Cells[15, 2].Text;
             } 
 
-            çworksheet = (Excel._Worksheet)Workbook.Worksheets.get_Item(2);   /// gets SU_Mappin data from "SU_Mappings" worksheet and inserts it in the proper categories
+            configWorksheet = (Excel._Worksheet)Workbook.Worksheets.get_Item(2);   /// gets SU_Mappin data from "SU_Mappings" worksheet and inserts it in the proper categories
             // Row 1 holds the headers, so data starts at row 2.
             int iRow = 2;
 
             // Reading stops at the first row whose CP-ID (column B) is blank, so rows after a gap
             // are ignored. The lists are appended to and never cleared here, so a second call adds
             // duplicate entries. Index i in each list refers to the same sheet row.
-            while(!string.IsNullOrWhiteSpace(çworksheet.Cells[iRow, 2].Text.ToString()))  /// Filling in the table of the Mappings
+            while(!string.IsNullOrWhiteSpace(configWorksheet.Cells[iRow, 2].Text.ToString()))  /// Filling in the table of the Mappings
             {
-                CMB_Config.masterConfigs.Processed_Su_Enabled.Add(çworksheet.Cells[iRow, 1].Text);
-                CMB_Config.masterConfigs.Processed_Su_Cpid.Add(çworksheet.Cells[iRow, 2].Text);
-                CMB_Config.masterConfigs.Processed_Su_Cpalias.Add(çworksheet.Cells[iRow, 3].Text);
-                CMB_Config.masterConfigs.Processed_Su_Dir.Add(çworksheet.Cells[iRow, 4].Text);
-                CMB_Config.masterConfigs.Processed_Su_Cmid.Add(çworksheet.Cells[iRow, 5].Text);
-                CMB_Config.masterConfigs.Processed_Su_CmAlias.Add(çworksheet.Cells[iRow, 6].Text);
-                CMB_Config.masterConfigs.Processed_Su_Comments.Add(çworksheet.Cells[iRow, 7].Text);
+                CMB_Config.masterConfigs.Processed_Su_Enabled.Add(configWorksheet.Cells[iRow, 1].Text);
+                CMB_Config.masterConfigs.Processed_Su_Cpid.Add(configWorksheet.Cells[iRow, 2].Text);
+                CMB_Config.masterConfigs.Processed_Su_Cpalias.Add(configWorksheet.Cells[iRow, 3].Text);
+                CMB_Config.masterConfigs.Processed_Su_Dir.Add(configWorksheet.Cells[iRow, 4].Text);
+                CMB_Config.masterConfigs.Processed_Su_Cmid.Add(configWorksheet.Cells[iRow, 5].Text);
+                CMB_Config.masterConfigs.Processed_Su_CmAlias.Add(configWorksheet.Cells[iRow, 6].Text);
+                CMB_Config.masterConfigs.Processed_Su_Comments.Add(configWorksheet.Cells[iRow, 7].Text);
                 // The talkgroup lists grow only in Mode III. In other modes their counts differ
                 // from the SU lists.
                 if(CMB_Config.masterConfigs.LinkMode=="Mode III")
                 {
-                    CMB_Config.masterConfigs.Processed_Su_CpTgID.Add(çworksheet.Cells[iRow, 8].Text);
-                    CMB_Config.masterConfigs.Processed_Su_CpTgAlias.Add(çworksheet.Cells[iRow, 9].Text);
-                    CMB_Config.masterConfigs.Processed_Su_CapLinkMode.Add(çworksheet.Cells[iRow, 10].Text);
-                    CMB_Config.masterConfigs.Processed_Su_CapComments.Add(çworksheet.Cells[iRow, 11].Text);
-                    CMB_Config.masterConfigs.Processed_Su_CmTgId.Add(çworksheet.Cells[iRow, 12].Text);
-                    CMB_Config.masterConfigs.Processed_Su_CmTgAlias.Add(çworksheet.Cells[iRow, 13].Text);
+                    CMB_Config.masterConfigs.Processed_Su_CpTgID.Add(configWorksheet.Cells[iRow, 8].Text);
+                    CMB_Config.masterConfigs.Processed_Su_CpTgAlias.Add(configWorksheet.Cells[iRow, 9].Text);
+                    CMB_Config.masterConfigs.Processed_Su_CapLinkMode.Add(configWorksheet.Cells[iRow, 10].Text);
+                    CMB_Config.masterConfigs.Processed_Su_CapComments.Add(configWorksheet.Cells[iRow, 11].Text);
+                    CMB_Config.masterConfigs.Processed_Su_CmTgId.Add(configWorksheet.Cells[iRow, 12].Text);
+                    CMB_Config.masterConfigs.Processed_Su_CmTgAlias.Add(configWorksheet.Cells[iRow, 13].Text);
                 }
                 iRow++;
                
