@@ -61,47 +61,46 @@ namespace CmbConfigurationTool
                             xlRange.Cells[i, 5].Value2 != null)
                         {
 
-                            string iFullProdNo = string.Empty;
-                            string iFullRevNo = string.Empty;
-                            string iOrgVoltageCode = string.Empty;
+                            string bridgedAlias = string.Empty;
+                            string direction = string.Empty;
+                            string capMaxId = string.Empty;
                             if (xlRange.Cells[i, 3].Value2 != null)
                             {
                                 // Value2 gives numbers as double, so 123 becomes "123". A date
                                 // cell gives its serial number, not the shown date.
-                                iFullProdNo = Convert.ToString(xlRange.Cells[i, 3].Value2.ToString());
+                                bridgedAlias = xlRange.Cells[i, 3].Value2.ToString();
                             }
 
                             if (xlRange.Cells[i, 4].Value2 != null)
                             {
-                                iFullRevNo = Convert.ToString(xlRange.Cells[i, 4].Value2.ToString());
+                                direction = xlRange.Cells[i, 4].Value2.ToString();
                             }
 
                             if (xlRange.Cells[i, 5].Value2 != null)
                             {
-                                iOrgVoltageCode = Convert.ToString(xlRange.Cells[i, 5].Value2.ToString());
+                                capMaxId = xlRange.Cells[i, 5].Value2.ToString();
                             }
 
 
-                            string oVoltageCode = Convert.ToString(xlRange.Cells[i, 1].Value2.ToString());
-                            string oSwitch = Convert.ToString(xlRange.Cells[i, 2].Value2.ToString());
-                            string oDescription = string.Empty;
-                            string oRstStatusCode = string.Empty;
-                            //oDescription blank skipping
+                            string enabled = xlRange.Cells[i, 1].Value2.ToString();
+                            string bridgedId = xlRange.Cells[i, 2].Value2.ToString();
+                            string capMaxAlias = string.Empty;
+                            string comment = string.Empty;
+                            //capMaxAlias blank skipping
                             if (xlRange.Cells[i, 6].Value2 != null)
                             {
-                                oDescription = Convert.ToString(xlRange.Cells[i, 6].Value2.ToString());
+                                capMaxAlias = xlRange.Cells[i, 6].Value2.ToString();
                             }
                            
-                            //oRstStatusCode blank skipping
+                            //comment blank skipping
                             if (xlRange.Cells[i, 7].Value2 != null)
                             {
-                                oRstStatusCode = Convert.ToString(xlRange.Cells[i, 7].Value2.ToString());
+                                comment = xlRange.Cells[i, 7].Value2.ToString();
                             }
 
-                            bool r = cmbXml.UpdateSuMap(oVoltageCode, oSwitch, iFullProdNo, iFullRevNo, iOrgVoltageCode, oDescription, oRstStatusCode);
                             // The first rejected row stops the import, and later rows are not
                             // processed.
-                            if (!(r))
+                            if (!cmbXml.UpdateSuMap(enabled, bridgedId, bridgedAlias, direction, capMaxId, capMaxAlias, comment))
                             {
                                 // Child objects are released before the workbook is closed and
                                 // Excel quits. Otherwise the Excel process can stay running.

@@ -12,23 +12,23 @@ namespace CmbConfigurationTool
             // A missing file returns false without starting Excel.
             if (System.IO.File.Exists(xlFile))
             {
-                Microsoft.Office.Interop.Excel.Application xlOut = new Microsoft.Office.Interop.Excel.Application();
+                Microsoft.Office.Interop.Excel.Application excel = new Microsoft.Office.Interop.Excel.Application();
                 Workbook xlWorkBook;
                 try
                 {
-                    xlWorkBook = xlOut.Workbooks.Open(xlFile);
+                    xlWorkBook = excel.Workbooks.Open(xlFile);
                 }
                 catch (Exception)
                 {
                     // A workbook that can't be opened counts as a failure, once Excel is quit and
                     // released so that no hidden Excel process is left running.
-                    ReleaseExcel(xlOut, null, null, null, false);
+                    ReleaseExcel(excel, null, null, null, false);
                     return false;
                 }
                 // Sheets is 1-based, so this is the first sheet.
                 _Worksheet xlWorkSheet = xlWorkBook.Sheets[1];
-                Range chartRange = xlWorkSheet.UsedRange;
-                int rowCount = chartRange.Rows.Count;
+                Range xlRange = xlWorkSheet.UsedRange;
+                int rowCount = xlRange.Rows.Count;
 
                 
                 // Any exception while rows are mapped is caught and returns false after the same
@@ -42,56 +42,54 @@ namespace CmbConfigurationTool
                     //Delete current group map
                     settingsXml.ClearGroupMap();
 
-                      // Cells on chartRange are relative to the used range, so i starts at 2 to
+                      // Cells on xlRange are relative to the used range, so i starts at 2 to
                       // skip the range's first row.
                       for (int i = 2; i <= rowCount; i++)
                       {
                           // Columns 1, 2, 4 and 5 are required; a row missing any of them is
                           // skipped, not rejected.
-                          if (chartRange.Cells[i, 1].Value2 != null &&
-                              chartRange.Cells[i, 2].Value2 != null &&
-                              chartRange.Cells[i, 4].Value2 != null &&
-                              chartRange.Cells[i, 5].Value2 != null)
+                          if (xlRange.Cells[i, 1].Value2 != null &&
+                              xlRange.Cells[i, 2].Value2 != null &&
+                              xlRange.Cells[i, 4].Value2 != null &&
+                              xlRange.Cells[i, 5].Value2 != null)
                           {
 
                               // Optional columns 3, 6 and 7 stay empty strings when their cells
                               // are blank.
-                              string grpName = string.Empty;
-                              string subName = string.Empty;
-                              string topicList = string.Empty;
+                              string bridgedAlias = string.Empty;
+                              string capMaxAlias = string.Empty;
+                              string comment = string.Empty;
 
-                              string formatType = chartRange.Cells[i, 1].Value2.ToString();
-                              string xlsDtoCode = chartRange.Cells[i, 2].Value2.ToString();
+                              string enabled = xlRange.Cells[i, 1].Value2.ToString();
+                              string bridgedId = xlRange.Cells[i, 2].Value2.ToString();
 
-                              if (chartRange.Cells[i, 3].Value2 != null)
+                              if (xlRange.Cells[i, 3].Value2 != null)
                               {
-                                  grpName = chartRange.Cells[i, 3].Value2.ToString();
+                                  bridgedAlias = xlRange.Cells[i, 3].Value2.ToString();
                               }
 
-                              string xlsRciCode = chartRange.Cells[i, 4].Value2.ToString() ;
-                              string dtoDesc = chartRange.Cells[i, 5].Value2.ToString();
+                              string direction = xlRange.Cells[i, 4].Value2.ToString() ;
+                              string capMaxId = xlRange.Cells[i, 5].Value2.ToString();
 
-                              if (chartRange.Cells[i, 6].Value2 != null)
+                              if (xlRange.Cells[i, 6].Value2 != null)
                               {
-                                  subName = chartRange.Cells[i, 6].Value2.ToString();
+                                  capMaxAlias = xlRange.Cells[i, 6].Value2.ToString();
                               }
 
-                              if (chartRange.Cells[i, 7].Value2 != null)
+                              if (xlRange.Cells[i, 7].Value2 != null)
                               {
-                                 topicList = chartRange.Cells[i,7].Value2.ToString();
+                                 comment = xlRange.Cells[i,7].Value2.ToString();
                               }
 
 
 
                               // A false result stops the import at this row, after the group map
                               // was already cleared.
-                              bool coverTopic = settingsXml.UpdateTgMap(formatType, xlsDtoCode, grpName, xlsRciCode, dtoDesc, subName, topicList);
-
-                             if (coverTopic == false)
+                             if (!settingsXml.UpdateTgMap(enabled, bridgedId, bridgedAlias, direction, capMaxId, capMaxAlias, comment))
                              {
                                   // Range and sheet are released before the workbook closes, and
                                   // the workbook before Excel quits.
-                                  Marshal.ReleaseComObject(chartRange);
+                                  Marshal.ReleaseComObject(xlRange);
                                   Marshal.ReleaseComObject(xlWorkSheet);
                                   // rule of thumb for releasing com objects:
                                   //  never use two dots, all COM objects must be referenced and released individually
@@ -102,8 +100,8 @@ namespace CmbConfigurationTool
                                   Marshal.ReleaseComObject(xlWorkBook);
 
                                   //quit and release
-                                  xlOut.Quit();
-                                  Marshal.ReleaseComObject(xlOut);
+                                  excel.Quit();
+                                  Marshal.ReleaseComObject(excel);
                                   // Collecting and waiting for finalizers frees the per-cell COM
                                   // wrappers from Cells[i, j], so the Excel process can exit.
                                   GC.Collect();
@@ -117,7 +115,7 @@ namespace CmbConfigurationTool
                     //rule of thumb for releasing com objects:
                     //  never use two dots, all COM objects must be referenced and released individually
                     //  ex: [somthing].[something].[something] is bad
-                    Marshal.ReleaseComObject(chartRange);
+                    Marshal.ReleaseComObject(xlRange);
                     Marshal.ReleaseComObject(xlWorkSheet);
 
                     //close and release
@@ -125,8 +123,8 @@ namespace CmbConfigurationTool
                     Marshal.ReleaseComObject(xlWorkBook);
 
                     //quit and release
-                    xlOut.Quit();
-                    Marshal.ReleaseComObject(xlOut);
+                    excel.Quit();
+                    Marshal.ReleaseComObject(excel);
                     GC.Collect();
                     GC.WaitForPendingFinalizers();
 
@@ -138,7 +136,7 @@ namespace CmbConfigurationTool
                     //rule of thumb for releasing com objects:
                     //  never use two dots, all COM objects must be referenced and released individually
                     //  ex: [somthing].[something].[something] is bad
-                    Marshal.ReleaseComObject(chartRange);
+                    Marshal.ReleaseComObject(xlRange);
                     Marshal.ReleaseComObject(xlWorkSheet);
 
                     //close and release
@@ -146,8 +144,8 @@ namespace CmbConfigurationTool
                     Marshal.ReleaseComObject(xlWorkBook);
 
                     //quit and release
-                    xlOut.Quit();
-                    Marshal.ReleaseComObject(xlOut);
+                    excel.Quit();
+                    Marshal.ReleaseComObject(excel);
                     GC.Collect();
                     GC.WaitForPendingFinalizers();
 

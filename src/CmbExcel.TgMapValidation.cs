@@ -13,28 +13,28 @@ namespace CmbConfigurationTool
         /// </summary>
         public bool ConfirmTgMappingConfig()
         {
-            CmbValidation validateExcel = new CmbValidation();
+            CmbValidation validation = new CmbValidation();
 
             if (File.Exists(xlFile))
             {
-                Excel.Application excelFileNew = new Excel.Application();
+                Excel.Application excel = new Excel.Application();
 
                 Excel.Workbook wb;
                 try
                 {
-                    wb = excelFileNew.Workbooks.Open(xlFile);
+                    wb = excel.Workbooks.Open(xlFile);
                 }
                 catch (Exception)
                 {
                     // A workbook that can't be opened counts as a failure, once Excel is quit and
                     // released so that no hidden Excel process is left running.
-                    ReleaseExcel(excelFileNew, null, null, null, false);
+                    ReleaseExcel(excel, null, null, null, false);
                     return false;
                 }
 
-                Excel._Worksheet Worksheet = wb.Sheets[1];
+                Excel._Worksheet xlWorksheet = wb.Sheets[1];
 
-                Excel.Range range = Worksheet.UsedRange;
+                Excel.Range range = xlWorksheet.UsedRange;
 
                 int rows = range.Rows.Count;
 
@@ -51,37 +51,37 @@ namespace CmbConfigurationTool
                         if (range.Cells[k, 1].Value2 != null && range.Cells[k, 2].Value2 != null &&
                             range.Cells[k, 4].Value2 != null && range.Cells[k, 5].Value2 != null)
                         {
-                            string iface = string.Empty;
+                            string capMaxAlias = string.Empty;
                             // Optional columns 3, 6 and 7 default to empty strings, so
-                            // ValidateTgMapping must accept empty values for port, interface and
-                            // receive address.
-                            string mcastSndPort = string.Empty;
-                            string mcastRcvIp = string.Empty;
+                            // ValidateTgMapping must accept an empty bridged alias, CapMax alias and
+                            // comment.
+                            string bridgedAlias = string.Empty;
+                            string comment = string.Empty;
 
-                            string trigGroup = range.Cells[k, 1].Value2.ToString();
-                            string mcastSndIp = range.Cells[k, 2].Value2.ToString();
+                            string enabled = range.Cells[k, 1].Value2.ToString();
+                            string bridgedId = range.Cells[k, 2].Value2.ToString();
 
                             if (range.Cells[k, 3].Value2 != null)
                             {
-                                mcastSndPort = range.Cells[k, 3].Value2.ToString();
+                                bridgedAlias = range.Cells[k, 3].Value2.ToString();
                             }
 
-                            string srcApp = range.Cells[k, 4].Value2.ToString();
-                            string destApp = range.Cells[k, 5].Value2.ToString();
+                            string direction = range.Cells[k, 4].Value2.ToString();
+                            string capMaxId = range.Cells[k, 5].Value2.ToString();
 
                             if (range.Cells[k, 6].Value2 != null)
                             {
-                                iface = range.Cells[k, 6].Value2.ToString();
+                                capMaxAlias = range.Cells[k, 6].Value2.ToString();
                             }
 
                             if (range.Cells[k, 7].Value2 != null)
                             {
-                                mcastRcvIp = range.Cells[k, 7].Value2.ToString();
+                                comment = range.Cells[k, 7].Value2.ToString();
                             }
 
-                            if (!validateExcel.ValidateTgMapping(
-                                                                    trigGroup, mcastSndIp, mcastSndPort,
-                                                                    srcApp, destApp, iface, mcastRcvIp
+                            if (!validation.ValidateTgMapping(
+                                                                    enabled, bridgedId, bridgedAlias,
+                                                                    direction, capMaxId, capMaxAlias, comment
                                                                 ))
                             {
                                 // The first invalid row ends the scan; COM objects are released in
@@ -89,15 +89,15 @@ namespace CmbConfigurationTool
                                 // Excel process is left running.
                                 Marshal.ReleaseComObject(range);
 
-                                Marshal.ReleaseComObject(Worksheet);
+                                Marshal.ReleaseComObject(xlWorksheet);
 
                                 //close and release
                                 wb.Close();
                                 Marshal.ReleaseComObject(wb);
 
                                 //quit and release
-                                excelFileNew.Quit();
-                                Marshal.ReleaseComObject(excelFileNew);
+                                excel.Quit();
+                                Marshal.ReleaseComObject(excel);
 
                                 // Forces collection of any remaining runtime callable wrappers
                                 // (such as per-cell Range objects) so Excel can actually exit.
@@ -111,15 +111,15 @@ namespace CmbConfigurationTool
 
                     Marshal.ReleaseComObject(range);
 
-                    Marshal.ReleaseComObject(Worksheet);
+                    Marshal.ReleaseComObject(xlWorksheet);
 
                     //close and release
                     wb.Close();
                     Marshal.ReleaseComObject(wb);
 
                     //quit and release
-                    excelFileNew.Quit();
-                    Marshal.ReleaseComObject(excelFileNew);
+                    excel.Quit();
+                    Marshal.ReleaseComObject(excel);
 
                     GC.Collect();
                     GC.WaitForPendingFinalizers();
@@ -133,15 +133,15 @@ namespace CmbConfigurationTool
                     // returns false after the same cleanup.
                     Marshal.ReleaseComObject(range);
 
-                    Marshal.ReleaseComObject(Worksheet);
+                    Marshal.ReleaseComObject(xlWorksheet);
 
                     //close and release
                     wb.Close();
                     Marshal.ReleaseComObject(wb);
 
                     //quit and release
-                    excelFileNew.Quit();
-                    Marshal.ReleaseComObject(excelFileNew);
+                    excel.Quit();
+                    Marshal.ReleaseComObject(excel);
 
                     GC.Collect();
                     GC.WaitForPendingFinalizers();
