@@ -28,11 +28,9 @@ namespace CmbConfigurationTool
         /// Tag names are matched exactly and case-sensitively; any unknown tag returns false. Most
         /// branches call methods on tagValue, so a null value throws instead of returning false.
         /// </summary>
-        public bool ValidateConfig(string Tag, string TagVal)
+        public bool ValidateConfig(string cmbComponent, string tagValue)
         {
 
-            string cmbComponent = Tag;
-            string tagValue = TagVal;
             int outResult = 0;
 
 
@@ -150,13 +148,12 @@ namespace CmbConfigurationTool
             }
             if((cmbComponent == "XRT_IpAddress") || (cmbComponent == "VRC_IpAddress") || (cmbComponent == "Trunking_Controller_IP"))
             {
-                Byte tempForParsing;
                 string[] splitValues = tagValue.Split('.');
                 if (splitValues.Length != 4)
                 {
                     return false;
                 }
-                return splitValues.All(r => byte.TryParse(r, out tempForParsing));
+                return splitValues.All(r => byte.TryParse(r, out _));
             }
             if(cmbComponent == "Backup_Trunking_Controllers_IP (Optional)")
             {
@@ -165,13 +162,12 @@ namespace CmbConfigurationTool
                     //Pass in optional parameters
                     return true;
                 }
-                Byte tempForParsing;
                 string[] splitValues = tagValue.Split('.');
                 if (splitValues.Length != 4)
                 {
                     return false;
                 }
-                return splitValues.All(r => byte.TryParse(r, out tempForParsing));
+                return splitValues.All(r => byte.TryParse(r, out _));
             }
             if(cmbComponent == "XRT_Username")
             {

@@ -92,13 +92,11 @@ namespace CmbConfigurationTool
         /// <summary>
         /// Updates a given config elements value in the cmb_config xml file. If the file does not exist one is created.
         /// </summary>
-        /// <param name="Tag">The Element being updated.</param>
-        /// <param name="Val">The requested element value.</param>
+        /// <param name="tag">The Element being updated.</param>
+        /// <param name="val">The requested element value.</param>
         /// <returns>True if updated or false if failed.</returns>
-        public bool UpdateConfigEliment(string Tag, string Val)
+        public bool UpdateConfigEliment(string tag, string val)
         {
-            string tag = Tag;
-            string val = Val;
             bool result;
 
             if (File.Exists(cmbConfigXml))
@@ -288,13 +286,11 @@ namespace CmbConfigurationTool
         /// Updates a given config system set element value in the cmb_system_set_config xml file.
         /// If the file does not exist one is created.
         /// </summary>
-        /// <param name="Tag">System Set element being updated.</param>
-        /// <param name="Val">The requested element value.</param>
+        /// <param name="tag">System Set element being updated.</param>
+        /// <param name="val">The requested element value.</param>
         /// <returns>True if updated or false if failed.</returns>
-        public bool UpdateSystemSetConfig(string Tag, string Val)
+        public bool UpdateSystemSetConfig(string tag, string val)
         {
-            string tag = Tag;
-            string val = Val;
             // Starts as true, so a tag with no case in the system-set switch below still saves the
             // file and returns true.
             bool result = true;
